@@ -366,7 +366,7 @@ public partial class Report : System.Web.UI.Page
                 DataRow[] drfind = null;
                 if (celltype.ToLower().Equals("string"))
                 {
-                    drfind = UniquePageIdControl.ReportResultDataTable.Select("ltrim(rtrim(" + fieldname + "))<>''");
+                    drfind = UniquePageIdControl.ReportResultDataTable.Select("trim(" + fieldname + ")<>''");
                 }
                 else
                 {
@@ -1091,7 +1091,7 @@ public partial class Report : System.Web.UI.Page
                 DataRow[] drcgh = UniquePageIdControl.ReportGridColumnGroupHeaderDataTable.Select("", "");
                 if (drcgh.Length > 0)
                 {
-                    GridViewRow gvHeaderRow = new GridViewRow(0, 0, DataControlRowType.Header, DataControlRowState.Insert);
+                    GridViewRow gvHeaderRow = new GridViewRow(0, 0, DataControlRowType.Separator, DataControlRowState.Insert);
                     foreach (DataRow drgh in drcgh)
                     {
                         // GridProperties setting from table

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="UniquePageIdControl.ascx.cs" Inherits="UniquePageIdControl" %>
