@@ -713,7 +713,7 @@ public partial class Report : System.Web.UI.Page
                 {
                 string navigateurl = webcommon.getLinkReportURL(Int64.Parse(UniquePageIdControl.getScreenVariableValue("reportid").ToString()), e.CommandName, dr,
                     UniquePageIdControl.ScreenVariable);
-                Response.Write(navigateurl);
+                Response.Redirect(navigateurl, false);
             }
 
         }
@@ -1040,8 +1040,8 @@ public partial class Report : System.Web.UI.Page
                     Response.ContentType = "application/pdf";
                     Response.AddHeader("content-disposition", "attachment;filename=" + filename + ".pdf");
                     Response.Cache.SetCacheability(HttpCacheability.NoCache);
-                    Response.Write(pdfDoc);
                     Response.Flush();
+                    Response.SuppressContent = true;
                 }
                 else if (btn == btnExcel)
                 {
@@ -1081,6 +1081,8 @@ public partial class Report : System.Web.UI.Page
             gvReportDetail.HeaderStyle.Font.Bold = true;
             divExport.RenderControl(htw);
             Response.Write(sw.ToString());
+            Response.Flush();
+            Response.SuppressContent = true;
             Response.End();
     }
     protected void gvReportDetail_RowCreated(object sender, GridViewRowEventArgs e)
