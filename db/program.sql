@@ -131,11 +131,11 @@ insert into web_page_argument_variable_list values
 
 insert into web_report_header values
   (1, 'Invoices by Customer', 'From $fromdate to $todate', 'Invoices $fromdate - $todate',
-   'select c.customer_name, i.invoice_no, date_format(i.invoice_date, ''%d/%m/%Y'') invoice_date, i.remarks, i.amount, round(i.amount * 0.075, 4) tax, i.discount, c.customer_id
+   'select c.customer_name, i.invoice_no, date_format(i.invoice_date, ''%d/%m/%Y'') invoice_date, i.amount, round(i.amount * 0.075, 4) tax, i.discount, i.remarks, c.customer_id
     from invoice i join customer c on c.customer_id = i.customer_id
     where i.company_id = $companyid and i.invoice_date between str_to_date(''$fromdate'', ''%m/%d/%Y'') and str_to_date(''$todate'', ''%m/%d/%Y'')
     order by c.customer_name, i.invoice_date',
-   'customer_name', '4~Invoice,3~Amounts'),
+   'customer_name', '3~Invoice,3~Amounts,1~Notes'),
   (2, 'Customer Invoices', 'Customer $customerid, from $fromdate to $todate', 'Customer invoices',
    'select c.customer_name, i.invoice_no, date_format(i.invoice_date, ''%d/%m/%Y'') invoice_date, i.amount
     from invoice i join customer c on c.customer_id = i.customer_id
@@ -153,10 +153,10 @@ insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_field_name, wrd_caption, 
   (1, 1, 'customer_name', 'Customer', 'string', 200, 1, 1, 0, 0, 0, 0, 'Total'),
   (2, 1, 'invoice_no', 'Invoice No', 'string', 100, 2, 1, 0, 0, 0, 0, ''),
   (3, 1, 'invoice_date', 'Date', 'string', 100, 3, 1, 0, 0, 0, 0, ''),
-  (4, 1, 'remarks', 'Remarks', 'string', 150, 4, 1, 1, 0, 0, 0, ''),
-  (5, 1, 'amount', 'Amount', 'double', 120, 5, 1, 0, 1, 1, 2, ''),
-  (6, 1, 'tax', 'Tax', 'double', 100, 6, 1, 0, 0, 1, 2, ''),
-  (7, 1, 'discount', 'Discount', 'double', 100, 7, 1, 1, 0, 1, 2, ''),
+  (4, 1, 'remarks', 'Remarks', 'string', 150, 7, 1, 1, 0, 0, 0, ''),
+  (5, 1, 'amount', 'Amount', 'double', 120, 4, 1, 0, 1, 1, 2, ''),
+  (6, 1, 'tax', 'Tax', 'double', 100, 5, 1, 0, 0, 1, 2, ''),
+  (7, 1, 'discount', 'Discount', 'double', 100, 6, 1, 1, 0, 1, 2, ''),
   (8, 1, 'customer_id', 'Customer Id', 'integer', 80, 8, 0, 0, 0, 0, 0, ''),
   (11, 2, 'customer_name', 'Customer', 'string', 200, 1, 1, 0, 0, 0, 0, 'Total'),
   (12, 2, 'invoice_no', 'Invoice No', 'string', 100, 2, 1, 0, 0, 0, 0, ''),
@@ -189,13 +189,13 @@ insert into company values (1, 'Northwind Traders'), (2, 'Contoso Ltd');
 
 insert into customer values (1, 'Alpha Stores'), (2, 'Beta Mart'), (3, 'Gamma Foods');
 
-insert into invoice (invoice_id, company_id, customer_id, invoice_no, invoice_date, amount) values
-  (1, 1, 1, 'INV-1001', '2026-01-15', 1250.456),
-  (2, 1, 1, 'INV-1002', '2026-02-10', 6400.000),
-  (3, 1, 2, 'INV-1003', '2026-02-20', 980.125),
-  (4, 1, 2, 'INV-1004', '2026-03-05', 2200.500),
-  (5, 1, 3, 'INV-1005', '2026-04-12', 15000.000),
-  (6, 1, 1, 'INV-1006', '2026-06-01', 310.990),
-  (7, 2, 2, 'INV-2001', '2026-01-20', 500.000),
-  (8, 2, 3, 'INV-2002', '2026-02-14', 7300.750),
-  (9, 2, 3, 'INV-2003', '2026-03-30', 120.333);
+insert into invoice (invoice_id, company_id, customer_id, invoice_no, invoice_date, amount, discount, remarks) values
+  (1, 1, 1, 'INV-1001', '2026-01-15', 1250.456, 0, ''),
+  (2, 1, 1, 'INV-1002', '2026-02-10', 6400.000, 0, ''),
+  (3, 1, 2, 'INV-1003', '2026-02-20', 980.125, 0, ''),
+  (4, 1, 2, 'INV-1004', '2026-03-05', 2200.500, 0, ''),
+  (5, 1, 3, 'INV-1005', '2026-04-12', 15000.000, 0, ''),
+  (6, 1, 1, 'INV-1006', '2026-06-01', 310.990, 15.00, 'Late delivery'),
+  (7, 2, 2, 'INV-2001', '2026-01-20', 500.000, 0, ''),
+  (8, 2, 3, 'INV-2002', '2026-02-14', 7300.750, 0, ''),
+  (9, 2, 3, 'INV-2003', '2026-03-30', 120.333, 0, '');

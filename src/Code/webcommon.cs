@@ -96,7 +96,8 @@ public static class webcommon
         return rows;
     }
 
-    // Puts a group row before each run of rows with the same value of the report's group field (wrh_group_field),
+    // Puts the rows back in the report's order (rowid; a search's Select may sort them otherwise), then a group row
+    // before each run of rows with the same value of the report's group field (wrh_group_field),
     // with that value as its caption in the first column, a group total row after it, and a report total row at the
     // end. Total rows sum the double columns and show each column's total caption; they get negative rowids.
     public static void GenerateGroupRow(long reportid, ref DataTable reportDetail, ref DataTable rows)
@@ -110,7 +111,7 @@ public static class webcommon
             int rowid = 0;
             DataRow total = totalRow(result, reportDetail, "IsTotalRow", --rowid);
             DataRow grouptotal = null;
-            foreach (DataRow dr in rows.Rows)
+            foreach (DataRow dr in rows.Select("", "rowid"))
             {
                 string group = groupfield.Equals("") ? null : dr[groupfield].ToString();
                 if (group != null && (grouptotal == null || !group.Equals(grouptotal["GroupColumn"])))
@@ -146,6 +147,8 @@ public static class webcommon
     {
         DataRow total = rows.NewRow();
         total["rowid"] = rowid;
+        total["GroupColumn"] = "";
+        total["IsGroupRow"] = total["IsGroupTotalRow"] = total["IsTotalRow"] = false;
         total[flag] = true;
         foreach (DataRow d in reportDetail.Rows)
         {
