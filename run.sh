@@ -20,7 +20,10 @@ until curl -sf -o /dev/null http://127.0.0.1:8080/Login.aspx; do sleep 1; done
 echo "Serving http://127.0.0.1:8080/ (sign in at Login.aspx)"
 
 if [ "${1:-}" = test ]; then
-    SITE_ROOT="$root/src" dotnet test tests/Tests.csproj -nologo
+    status=0
+    SITE_ROOT="$root/src" dotnet test tests/Tests.csproj -nologo | tee "$run/test.log" || status=$?
+    sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/p' "$run/test.log"
+    exit $status
 else
     wait
 fi
