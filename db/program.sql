@@ -118,7 +118,7 @@ create table invoice (
   invoice_no varchar(20) not null,
   invoice_date date not null,
   amount decimal(12,3) not null,
-  discount decimal(12,2) not null default 0,
+  discount decimal(12,2) default 0,
   remarks varchar(100) not null default ''
 );
 
@@ -189,6 +189,7 @@ insert into company values (1, 'Northwind Traders'), (2, 'Contoso Ltd');
 
 insert into customer values (1, 'Alpha Stores'), (2, 'Beta Mart'), (3, 'Gamma Foods');
 
+-- INV-2003's discount was never recorded (null).
 insert into invoice (invoice_id, company_id, customer_id, invoice_no, invoice_date, amount, discount, remarks) values
   (1, 1, 1, 'INV-1001', '2026-01-15', 1250.456, 0, ''),
   (2, 1, 1, 'INV-1002', '2026-02-10', 6400.000, 0, ''),
@@ -198,4 +199,4 @@ insert into invoice (invoice_id, company_id, customer_id, invoice_no, invoice_da
   (6, 1, 1, 'INV-1006', '2026-06-01', 310.990, 15.00, 'Late delivery'),
   (7, 2, 2, 'INV-2001', '2026-01-20', 500.000, 0, ''),
   (8, 2, 3, 'INV-2002', '2026-02-14', 7300.750, 0, ''),
-  (9, 2, 3, 'INV-2003', '2026-03-30', 120.333, 0, '');
+  (9, 2, 3, 'INV-2003', '2026-03-30', 120.333, null, '');

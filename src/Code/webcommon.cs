@@ -129,7 +129,7 @@ public static class webcommon
                     grouptotal["GroupColumn"] = group;
                 }
                 result.ImportRow(dr);
-                foreach (string field in sumfields)
+                foreach (string field in sumfields.Where(f => !dr.IsNull(f)))
                 {
                     total[field] = Convert.ToDecimal(total[field]) + Convert.ToDecimal(dr[field]);
                     if (grouptotal != null)
