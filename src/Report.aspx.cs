@@ -134,7 +134,7 @@ public partial class Report : System.Web.UI.Page
                             {
                                 if (script.Contains("$" + t.Item1.ToLower()))
                                 {
-                                        script = script.Replace("$" + t.Item1.ToLower(), t.Item2.ToString().Replace("'", "''"));                                    
+                                        script = script.Replace("$" + t.Item1.ToLower(), t.Item2.ToString().Replace("\\", "\\\\").Replace("'", "''"));                                    
                                 }
                             }
                             dtfiltervalue = QueryExecuteObject.dataTable(script);

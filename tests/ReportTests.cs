@@ -81,6 +81,10 @@ public class ReportTests
         Assert.Contains("id=\"btnView\"", site.Html);
         Assert.Contains("id=\"btnSetting\"", site.Html);
 
+        site.Get(Site.Report1 + "%5C");
+        Assert.Equal(Company1FirstQuarter, site.Grid);
+        Assert.Equal("From 01/01/2026 to 03/31/2026\\", site.Text("lblreportsubtitle"));
+
         site.Get("Report.aspx?ReportId=1&CompanyId=2&FromDate=01/01/2026&ToDate=03/31/2026");
         Assert.Equal(new[] { "INV-2001", "INV-2002", "INV-2003" }, Invoices(site));
         Assert.Equal(new[] { "Total", "", "", "$7,921.08", "594.08" }, site.Grid.Last());

@@ -24,12 +24,13 @@ public static class webcommon
     const string currencySymbol = "$";
     const string shownDateFormat = "dd/MMM/yyyy";
 
-    // Puts the screen variables into a report's text or SQL where it names them as $variable, as the filter scripts do.
-    static string putScreenVariables(string text, List<Tuple<string, object>> screenVariables)
+    // Puts the screen variables into a report's text or SQL where it names them as $variable, as the filter scripts do;
+    // into SQL escaped as a string literal's content.
+    static string putScreenVariables(string text, List<Tuple<string, object>> screenVariables, bool sql = false)
     {
         foreach (Tuple<string, object> t in screenVariables)
         {
-            text = text.Replace("$" + t.Item1.ToLower(), Convert.ToString(t.Item2).Replace("'", "''"));
+            text = text.Replace("$" + t.Item1.ToLower(), sql ? Convert.ToString(t.Item2).Replace("\\", "\\\\").Replace("'", "''") : Convert.ToString(t.Item2));
         }
         return text;
     }
@@ -73,7 +74,7 @@ public static class webcommon
     // conditional style (web_conditional_style) applies; the rows returned have the group and total rows too.
     public static DataTable executeReportQuery(long reportid, List<Tuple<string, object>> screenVariables, ref DataTable original, ref DataTable reportDetail, ref DataTable statementStyles)
     {
-        DataTable rows = QueryExecuteObject.dataTable(putScreenVariables(reportHeader(reportid)["wrh_query"].ToString(), screenVariables));
+        DataTable rows = QueryExecuteObject.dataTable(putScreenVariables(reportHeader(reportid)["wrh_query"].ToString(), screenVariables, true));
         rows.Columns.Add(new DataColumn("rowid", typeof(int)));
         rows.Columns.Add(new DataColumn("GroupColumn", typeof(string)) { DefaultValue = "" });
         foreach (string flag in new[] { "IsGroupRow", "IsGroupTotalRow", "IsTotalRow" })
