@@ -292,7 +292,7 @@ public partial class Report : System.Web.UI.Page
                 ddlSearchField.DataBind();
 
                 
-                List<int> hideinvisiblebgcolor = GridViewColumnAdded();
+                List<int> hiddencolumnindexes = GridViewColumnAdded();
 
                 
                 UniquePageIdControl.OrginalPageGridView.DataSource = UniquePageIdControl.ReportResultDataTable;
@@ -308,7 +308,7 @@ public partial class Report : System.Web.UI.Page
 
                 setGridViewRowColor();
 
-                foreach(int index in hideinvisiblebgcolor)
+                foreach(int index in hiddencolumnindexes)
                 {
                     gvReportDetail.Columns[index].Visible = false;
                     UniquePageIdControl.PageGridView.Columns[index].Visible = false;
@@ -333,7 +333,7 @@ public partial class Report : System.Web.UI.Page
         DataRow[] drgroup = UniquePageIdControl.ReportResultDataTable.Select("IsGroupRow=1");
         bool blactgroup = ((drgroup.Length > 0) ? true : false);
         int gridviewpixellengths =0;
-        List<int> hideinvisiblebgcolor = new List<int>();
+        List<int> hiddencolumnindexes = new List<int>();
         DataRow[] drSortVisibleGrid = UniquePageIdControl.ReportDetailDataTable.Select("", "wrd_visible desc");
         foreach (DataRow dr in drSortVisibleGrid)
         {
@@ -416,7 +416,7 @@ public partial class Report : System.Web.UI.Page
             int visibleindex = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
             if (!blVisible)
             {
-                hideinvisiblebgcolor.Add(visibleindex);
+                hiddencolumnindexes.Add(visibleindex);
             }
             if (visibleindex.Equals(0))
             {
@@ -429,7 +429,7 @@ public partial class Report : System.Web.UI.Page
                 visibleindex = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
                 if (!blactgroup)
                 {
-                    hideinvisiblebgcolor.Add(visibleindex);
+                    hiddencolumnindexes.Add(visibleindex);
                 }
                
                 boundField = new BoundField();
@@ -439,7 +439,7 @@ public partial class Report : System.Web.UI.Page
                 UniquePageIdControl.PageGridView.Columns.Add(boundField);
                 UniquePageIdControl.OrginalPageGridView.Columns.Add(boundField);
                 visibleindex = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
-                hideinvisiblebgcolor.Add(visibleindex);
+                hiddencolumnindexes.Add(visibleindex);
             }
         }
 
@@ -464,7 +464,7 @@ public partial class Report : System.Web.UI.Page
         IsTotalRow.DataField = "IsTotalRow";
         UniquePageIdControl.OrginalPageGridView.Columns.Add(IsTotalRow);
 
-        return hideinvisiblebgcolor;
+        return hiddencolumnindexes;
     
     }
 
@@ -502,29 +502,29 @@ public partial class Report : System.Web.UI.Page
                 bool isgrouptotalrow = false;
                 bool istotalrow = false;
                 //Group Row
-                int newrowindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView,"GroupColumn");
+                int columnindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView,"GroupColumn");
 
-                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[newrowindex].Text;
+                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[columnindex].Text;
                 grouptext = grouptext.Equals("&nbsp;") ? "" : grouptext;
                 groupcaption = (grouptext.Trim().Length > 0) ? grouptext : "";
 
-                newrowindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsGroupRow");
-                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[newrowindex].Text;
+                columnindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsGroupRow");
+                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[columnindex].Text;
                 grouptext = grouptext.Equals("&nbsp;") ? "" : grouptext;
                 grouptext = grouptext.Trim().Length.Equals(0) ? "false" : grouptext;
                 grouprow = Convert.ToBoolean(grouptext);
 
                 
 
-                newrowindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsGroupTotalRow");
-                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[newrowindex].Text;
+                columnindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsGroupTotalRow");
+                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[columnindex].Text;
                 grouptext = grouptext.Equals("&nbsp;") ? "" : grouptext;
                 grouptext = grouptext.Trim().Length.Equals(0) ? "false" : grouptext;
                 isgrouptotalrow = Convert.ToBoolean(grouptext);
                 
 
-                newrowindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsTotalRow");
-                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[newrowindex].Text;
+                columnindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "IsTotalRow");
+                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[columnindex].Text;
                 grouptext = grouptext.Equals("&nbsp;") ? "" : grouptext;
                 grouptext = grouptext.Trim().Length.Equals(0) ? "false" : grouptext;
                 istotalrow = Convert.ToBoolean(grouptext);
@@ -558,8 +558,8 @@ public partial class Report : System.Web.UI.Page
                 }
 
                 int icolindex = -1;
-                newrowindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "rowid");
-                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[newrowindex].Text;
+                columnindex = webcommon.GetGridViewColumnIndex(this.UniquePageIdControl.OrginalPageGridView, "rowid");
+                grouptext = UniquePageIdControl.OrginalPageGridView.Rows[gvr.RowIndex].Cells[columnindex].Text;
                 int Rowid = 0;
                 Int32.TryParse(grouptext, out Rowid);
                 foreach (DataControlFieldCell cell in gvr.Cells)
@@ -741,7 +741,7 @@ public partial class Report : System.Web.UI.Page
             {
                 string tosearchvalue = txtSearch.Text;
                 DataTable dtresult = UniquePageIdControl.OrgionalReportResultDataTable.Clone();
-                DataRow[] drgetranslatedatewise;
+                DataRow[] drsearchresult;
                 if (!tosearchvalue.Equals(""))
                 {
                     DataColumn dtc = UniquePageIdControl.OrgionalReportResultDataTable.Columns[ddlSearchField.SelectedItem.Value];
@@ -753,12 +753,12 @@ public partial class Report : System.Web.UI.Page
                     {
                         if (firstcharacter.Equals("%") || lastcharacter.Equals("%"))
                         {
-                            drgetranslatedatewise = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + " like '" + tosearchvalue.Replace("'", "''") + "'");
+                            drsearchresult = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + " like '" + tosearchvalue.Replace("'", "''") + "'");
 
                         }
                         else
                         {
-                            drgetranslatedatewise = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + "='" + tosearchvalue.Replace("'", "''") + "'");
+                            drsearchresult = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + "='" + tosearchvalue.Replace("'", "''") + "'");
                         }
                     }
                     else
@@ -768,16 +768,16 @@ public partial class Report : System.Web.UI.Page
                             tosearchvalue = "=" + txtSearch.Text;
 
                         }
-                        drgetranslatedatewise = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + tosearchvalue);
+                        drsearchresult = UniquePageIdControl.OrgionalReportResultDataTable.Select(ddlSearchField.SelectedItem.Value + tosearchvalue);
                     }
 
                 }
                 else
-                    drgetranslatedatewise = UniquePageIdControl.OrgionalReportResultDataTable.Select("");
+                    drsearchresult = UniquePageIdControl.OrgionalReportResultDataTable.Select("");
 
-                if (drgetranslatedatewise.Length > 0)
+                if (drsearchresult.Length > 0)
                 {
-                    dtresult = drgetranslatedatewise.CopyToDataTable();
+                    dtresult = drsearchresult.CopyToDataTable();
                 }
 
                 DataTable dtReportDetails = UniquePageIdControl.ReportDetailDataTable;
@@ -786,7 +786,7 @@ public partial class Report : System.Web.UI.Page
 
                 UniquePageIdControl.ReportResultDataTable = dtresult;
 
-                List<int> hideinvisiblebgcolor= GridViewColumnAdded();
+                List<int> hiddencolumnindexes= GridViewColumnAdded();
                 
                 UniquePageIdControl.OrginalPageGridView.DataSource = dtresult;
                 UniquePageIdControl.OrginalPageGridView.DataBind();
@@ -799,7 +799,7 @@ public partial class Report : System.Web.UI.Page
 
                 setGridViewRowColor();
 
-                foreach (int index in hideinvisiblebgcolor)
+                foreach (int index in hiddencolumnindexes)
                 {
                     gvReportDetail.Columns[index].Visible = false;
                     UniquePageIdControl.PageGridView.Columns[index].Visible = false;
@@ -944,15 +944,15 @@ public partial class Report : System.Web.UI.Page
                 }
                 sb.Append("</tr>");
                 bool boldrow = false;
-                bool groupingrow = false;
                 bool istotalrow = false;
+                bool isgrouptotalrow = false;
 
                 foreach (DataRow dtRow in dtReportInformation.Rows)
                 {
                     boldrow = Convert.ToBoolean(dtRow["IsGroupRow"].ToString());
                     string groupingcaption = dtRow["GroupColumn"].ToString();
-                    istotalrow = Convert.ToBoolean(dtRow["IsGroupTotalRow"].ToString());
-                    groupingrow = Convert.ToBoolean(dtRow["istotalrow"].ToString());
+                    isgrouptotalrow = Convert.ToBoolean(dtRow["IsGroupTotalRow"].ToString());
+                    istotalrow = Convert.ToBoolean(dtRow["istotalrow"].ToString());
                         sb.Append("<tr>");
                     if (boldrow && groupingcaption.Trim().Length>0)
                     {
@@ -960,7 +960,7 @@ public partial class Report : System.Web.UI.Page
                         
                         DataRow[] drvisible = dt.Select("wrd_visible=1");
                         sb.Append("<td style = 'background-color: #C0C0C0;color:#fff;font-weight:bold' colspan = '" + ((Convert.ToBoolean(dtRow["IsGroupTotalRow"].ToString())) ? 1 : drvisible.Length) + "'><b>" + groupingcaption + "</b></td>");
-                        if (istotalrow)
+                        if (isgrouptotalrow)
                         {
                             foreach (DataRow dtCaptions in dt.Rows)
                             {
@@ -1001,13 +1001,13 @@ public partial class Report : System.Web.UI.Page
                                 value = webcommon.numberWithCommaFormat(value, false);
                             }
                             
-                                if (istotalrow)
+                                if (isgrouptotalrow)
                                 {
                                     sb.Append("<th style = 'background-color: #2262a5;color:#fff;font-weight:bold'>");
                                     sb.Append(value);
                                     sb.Append("</th>");
                                 }
-                                else if (groupingrow)
+                                else if (istotalrow)
                                 {
                                     sb.Append("<th style = 'background-color: #1c4877;color:#fff;font-weight:bold'>");
                                     sb.Append(value);
