@@ -189,7 +189,7 @@ public partial class Report : System.Web.UI.Page
                             UniquePageIdControl.ReportFilterControl.Add(Tuple.Create(LocalVaribaleName, txt.ID, (object)txt));
 
                             colNo += 1;
-                            AjaxControlToolkit.CalendarExtender calExtender = new AjaxControlToolkit.CalendarExtender();
+                            CalendarExtender calExtender = new CalendarExtender();
                             calExtender.ID = "dtp_" + controlID + "_" + colNo.ToString();
                             calExtender.Format = "dd/MM/yyyy";
                             calExtender.CssClass = "red";
@@ -331,7 +331,7 @@ public partial class Report : System.Web.UI.Page
         UniquePageIdControl.OrginalPageGridView.Columns.Clear();
 
         DataRow[] drgroup = UniquePageIdControl.ReportResultDataTable.Select("IsGroupRow=1");
-        bool blactgroup = ((drgroup.Length > 0) ? true : false);
+        bool blactgroup = drgroup.Length > 0;
         int gridviewpixellengths =0;
         List<int> hiddencolumnindexes = new List<int>();
         DataRow[] drSortVisibleGrid = UniquePageIdControl.ReportDetailDataTable.Select("", "wrd_visible desc");
@@ -373,7 +373,7 @@ public partial class Report : System.Web.UI.Page
                     drfind = UniquePageIdControl.ReportResultDataTable.Select(fieldname + ">0");
                 }
                
-                blAdd = (drfind.Length>0 ? true : false);
+                blAdd = drfind.Length>0;
             }
 
             if (blAdd)
@@ -385,7 +385,7 @@ public partial class Report : System.Web.UI.Page
                 buttonField.DataTextField = fieldname;
                 if (celltype.ToLower().Equals("double"))
                 {
-                    buttonField.ItemStyle.HorizontalAlign = System.Web.UI.WebControls.HorizontalAlign.Right;
+                    buttonField.ItemStyle.HorizontalAlign = HorizontalAlign.Right;
                 }
                 buttonField.HeaderText = caption;
                 buttonField.ItemStyle.Width = Unit.Pixel(cellwidth);
@@ -402,7 +402,7 @@ public partial class Report : System.Web.UI.Page
                 boundField.DataField = fieldname;
                 if (celltype.ToLower().Equals("double"))
                 {
-                    boundField.ItemStyle.HorizontalAlign = System.Web.UI.WebControls.HorizontalAlign.Right;
+                    boundField.ItemStyle.HorizontalAlign = HorizontalAlign.Right;
                 }
                 boundField.HeaderText = caption;
                 boundField.ItemStyle.Width = Unit.Pixel(cellwidth);
@@ -550,7 +550,7 @@ public partial class Report : System.Web.UI.Page
 
                         for (int i = 1; i < gvr.Cells.Count; i++)
                         {
-                            gvr.Cells[i].Visible = (isgrouptotalrow ? true : false);
+                            gvr.Cells[i].Visible = isgrouptotalrow;
                         }
 
                         gvReportDetail.Columns[1].Visible = false;
@@ -673,7 +673,7 @@ public partial class Report : System.Web.UI.Page
 
                             if (grouptext.Length > 0)
                             {
-                                if (bblink && (bstrike != false))
+                                if (bblink && bstrike)
                                     {
                                         grouptext = "<blink> <strike> " + grouptext + "</strike> </blink>";
                                     }
@@ -809,7 +809,7 @@ public partial class Report : System.Web.UI.Page
             else if(btn.ID.Equals("btnView"))
             {
                 UniquePageIdControl.ScreenVariableWithFilterValue.Clear();
-                foreach (Tuple<string, string, object> t in (List<Tuple<string, string, object>>)UniquePageIdControl.ReportFilterControl)
+                foreach (Tuple<string, string, object> t in UniquePageIdControl.ReportFilterControl)
                 {
                     var wc = tblReportFIlterSetting.FindControl(t.Item2);
                     if (wc.ID.Equals(t.Item2))
@@ -871,8 +871,8 @@ public partial class Report : System.Web.UI.Page
                 }
                 long reportid = Int64.Parse(UniquePageIdControl.getScreenVariableValue("ReportId").ToString());
                 long companyid =long.Parse(UniquePageIdControl.getScreenVariableValue("CompanyId").ToString());
-                string dtpFromDate =(UniquePageIdControl.getScreenVariableValue("FromDate").ToString());
-                string dtpToDate = (UniquePageIdControl.getScreenVariableValue("ToDate").ToString());
+                string dtpFromDate = UniquePageIdControl.getScreenVariableValue("FromDate").ToString();
+                string dtpToDate = UniquePageIdControl.getScreenVariableValue("ToDate").ToString();
                 DataTable dtReportInformation = UniquePageIdControl.ReportResultDataTable;
                 
                 DataTable dt = QueryExecuteObject.dataTable(webcommon.reportDetailSelectQuery + " where wrd_visible=1 and wrd_wrh_id=" + reportid + " order by wrd_display_order");
@@ -927,8 +927,8 @@ public partial class Report : System.Web.UI.Page
                     for(int i=0;i< pdfcellwidthsetting.Length; i++)
                     {
                         string[] cellwidthsetting = pdfcellwidthsetting[i].Split('~');
-                        string colspan = cellwidthsetting[0].ToString();
-                        string caption = cellwidthsetting[1].ToString();
+                        string colspan = cellwidthsetting[0];
+                        string caption = cellwidthsetting[1];
 
                         sb.Append("<td align='center' style='background-color: #2262a5; color:#fff; font-size:17px;font-weight:bold;' colspan ='" + colspan + "'><b>" + caption + "</b></td>");
                     }
@@ -959,7 +959,7 @@ public partial class Report : System.Web.UI.Page
                         
                         
                         DataRow[] drvisible = dt.Select("wrd_visible=1");
-                        sb.Append("<td style = 'background-color: #C0C0C0;color:#fff;font-weight:bold' colspan = '" + ((Convert.ToBoolean(dtRow["IsGroupTotalRow"].ToString())) ? 1 : drvisible.Length) + "'><b>" + groupingcaption + "</b></td>");
+                        sb.Append("<td style = 'background-color: #C0C0C0;color:#fff;font-weight:bold' colspan = '" + (isgrouptotalrow ? 1 : drvisible.Length) + "'><b>" + groupingcaption + "</b></td>");
                         if (isgrouptotalrow)
                         {
                             foreach (DataRow dtCaptions in dt.Rows)
@@ -1112,7 +1112,7 @@ public partial class Report : System.Web.UI.Page
                         tc.Attributes.CssStyle["position"] = "static";
                         tc.Attributes.CssStyle["line-height"] = "0.5";
                         tc.Attributes.CssStyle["color"] = gp.ForeColor;
-                        tc.ColumnSpan = Convert.ToInt32(colspan);
+                        tc.ColumnSpan = colspan;
                         gvHeaderRow.Cells.Add(tc);
 
                         
